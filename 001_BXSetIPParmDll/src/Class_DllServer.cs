@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Text;
+using TriggerCh1_Dll_Space;
 
 namespace BX_SetIPParm_Dll_space
 {

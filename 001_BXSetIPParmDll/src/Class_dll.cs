@@ -1,5 +1,6 @@
 using BX_struct_space;
 using System;
+using System.Collections.Generic;
 
 namespace BX_SetIPParm_Dll_space
 {
@@ -22,4 +23,6 @@ namespace BX_SetIPParm_Dll_space
     }
     
    
+    public delegate void DelegateRecvfromUDPClient(List<IPBlock> list_ipBlockIn, int ntypeIn);
+    public delegate void DelegateFindAll();
 }

@@ -395,7 +395,7 @@ namespace TriggerCh1_Dll_Space
                         }
                         string strsc = strRecv.Substring(begin + 2 + 4, N - 2);
                         string getCheckNum;
-                        UtilConverter.GetCheckNum3(strsc, out getCheckNum);
+                        GetCheckNum2(strsc, out getCheckNum);
                         if (getCheckNum == strRecv.Substring(begin + N + 4))
                         {
                             string eff = strRecv.Substring(begin + N + 2 + 4 - 4, 2);
