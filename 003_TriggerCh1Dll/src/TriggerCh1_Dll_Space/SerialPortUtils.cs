@@ -169,6 +169,10 @@ namespace TriggerCh1_Dll_Space
                         strData.Append(m);
                     }
             }
+            numTotal = 0;
+            string str = cls_myJudgeString.RecvRightString(strData.ToString());
+            strData.Clear();
+            delegateRecv1(str);
         }
         /// <summary>
         /// 发送数据

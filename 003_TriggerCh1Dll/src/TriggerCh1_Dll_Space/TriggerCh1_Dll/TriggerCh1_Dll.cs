@@ -495,7 +495,7 @@ namespace TriggerCh1_Dll_Space
         /// </summary>
         public bool getreadInfo(ref _stuTriggerParm stuTriggerParm)
         {
-            stuTriggerParm.strCh = "01";
+            stuTriggerParm.strCh = (bconnectTCP ? tcpIP.cls_myJudgeString : SerialPortUtils.cls_myJudgeString).nCh.ToString("00");
 
             if (bconnectTCP)
                 stuTriggerParm.eMode = tcpIP.cls_myJudgeString.eMode;
@@ -841,6 +841,7 @@ namespace TriggerCh1_Dll_Space
 
         public string getSN()
         {
+            tcpIP.bgetDeviceVersion = true;
             string strreturn = dll_SNDevice.getSN();
             return strreturn;
         }

@@ -391,7 +391,7 @@ namespace TriggerCh1_Space
                 string strVersion = "";
                 bool bValue = dll.getDeviceVersionRecv(strRes, ref strVersion);
                 string strShow = string.Format("固件版本：{0} \r\n", strVersion);
-                this.textBox_data.Dispatcher.Invoke(
+                this.textBox_data.Dispatcher.BeginInvoke(
                     new Action(
                             delegate
                             {
