@@ -258,6 +258,10 @@ namespace BX_SetIPParm_Dll_space
         }
         private void processReceived(SocketAsyncEventArgs e)
         {
+            if (e.SocketError == SocketError.OperationAborted)
+            {
+                return;//socket已关闭，新的socket已在接收
+            }
             if (e.BytesTransferred > 0 && e.SocketError == SocketError.Success)
             {
                 StringBuilder sb = new StringBuilder();
@@ -297,7 +301,7 @@ namespace BX_SetIPParm_Dll_space
 
                 StringBuilder hexSb = new StringBuilder();
                 hexSb.Append(Convert.ToString(bufparm[80], 16));
-                hexSb.Append(Convert.ToString(bufparm[79], 16));
+                hexSb.Append(Convert.ToString(bufparm[79], 16).PadLeft(2,'0'));
                 string Port_Address = Convert.ToInt32(hexSb.ToString(), 16).ToString();
                 info.Port_Address = Port_Address;
             }
@@ -342,7 +346,7 @@ namespace BX_SetIPParm_Dll_space
                     byte[] CopyNum = new byte[2] { buff[16], buff[15] };
                     StringBuilder sbCopynum = new StringBuilder();
                     sbCopynum.Append(Convert.ToString(CopyNum[0], 16));
-                    sbCopynum.Append(Convert.ToString(CopyNum[1], 16));
+                    sbCopynum.Append(Convert.ToString(CopyNum[1], 16).PadLeft(2,'0'));
                     string CopyNumbering = Convert.ToInt32(sbCopynum.ToString(), 16).ToString();
                     info.CopyNum = CopyNumbering;
 
@@ -371,7 +375,7 @@ namespace BX_SetIPParm_Dll_space
                     byte[] Port = new byte[2] { buff[18], buff[17] };
                     StringBuilder sbHex = new StringBuilder();
                     sbHex.Append(Convert.ToString(Port[0], 16));
-                    sbHex.Append(Convert.ToString(Port[1], 16));
+                    sbHex.Append(Convert.ToString(Port[1], 16).PadLeft(2,'0'));
                     string Port_Address = Convert.ToInt32(sbHex.ToString(), 16).ToString();
                     info.Port_Address = Port_Address;
 
@@ -462,7 +466,7 @@ namespace BX_SetIPParm_Dll_space
                     byte[] Port = new byte[2] { buff[18], buff[17] };
                     StringBuilder sbHex = new StringBuilder();
                     sbHex.Append(Convert.ToString(Port[0], 16));
-                    sbHex.Append(Convert.ToString(Port[1], 16));
+                    sbHex.Append(Convert.ToString(Port[1], 16).PadLeft(2,'0'));
                     string Port_Address = Convert.ToInt32(sbHex.ToString(), 16).ToString();
                     info.Port_Address = Port_Address;
 

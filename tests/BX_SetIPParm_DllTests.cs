@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+using System.Linq;
+using BX_SetIPParm_Dll_space;
+using BX_struct_space;
+using TriggerCh1_Dll_Space;
+using Xunit;
+
+namespace TriggerCh1.Tests
+{
+    /// <summary>
+    /// BX_SetIPParm_Dll 在 stubs/lan.sh 的局域网里对以太网模块替身的搜索、读取、设置，以及 IP 检查和语言
+    /// </summary>
+    public class BX_SetIPParm_DllTests
+    {
+        BX_SetIPParm_Dll dll = new BX_SetIPParm_Dll();
+        List<IPBlock> list_IPBlock;
+        int nType = -1;
+
+        public BX_SetIPParm_DllTests()
+        {
+            dll.delegateRecvfromUDPClientOut = delegate (List<IPBlock> list, int ntype)
+            {
+                list_IPBlock = list;
+                nType = ntype;
+            };
+        }
+
+        IPBlock Find()
+        {
+            nType = -1;
+            dll.FindAllIP();
+            Assert.True(Lan.Pump(() => nType == 0), "no search result");
+            return list_IPBlock.Last(b => b.Mac_Address.Replace(" ", "") == Lan.BOARD_MAC.Replace(":", "").ToUpper());
+        }
+
+        [Fact]
+        public void FindAllIP_FindsModule()
+        {
+            IPBlock ipBlock = Find();
+            Assert.Equal(Lan.BOARD_IP, ipBlock.IP_Address);
+            Assert.Equal(Lan.BOARD_PORT.ToString(), ipBlock.Port_Address);
+            Assert.Equal(Lan.PC_IP, ipBlock.IP_Address_Local.ToString());
+        }
+
+        [Fact]
+        public void FindDeviceParm_ReadsIPAndPort()
+        {
+            IPBlock ipBlock = Find();
+            nType = -1;
+            dll.FindDeviceParm(ipBlock);
+            Assert.True(Lan.Pump(() => nType == 1), "no parameters read");
+            Assert.Equal(Lan.BOARD_IP, list_IPBlock[0].IP_Address);
+            Assert.Equal(Lan.BOARD_PORT.ToString(), list_IPBlock[0].Port_Address);
+        }
+
+        void SetNewIP(IPBlock ipBlock, string strIP, int nPort)
+        {
+            nType = -1;
+            Assert.True(dll.SetNewIP(ipBlock, strIP, nPort));
+            Assert.True(Lan.Pump(() => nType == 2), "set not acknowledged");
+        }
+
+        [Fact]
+        public void SetNewIP_NextSearchShowsIt()
+        {
+            IPBlock ipBlock = Find();
+            try
+            {
+                SetNewIP(ipBlock, "10.77.0.50", 2048);
+                IPBlock ipBlockNew = Find();
+                Assert.Equal("10.77.0.50", ipBlockNew.IP_Address);
+                Assert.Equal("2048", ipBlockNew.Port_Address);
+            }
+            finally
+            {
+                SetNewIP(ipBlock, Lan.BOARD_IP, Lan.BOARD_PORT);
+            }
+        }
+
+        [Fact]
+        public void GetRealIP_ThreeAnswers()
+        {
+            string strResult = "";
+            Assert.Equal(0, new TriggerCh1_Dll().getRealIP(Lan.BOARD_IP, ref strResult));
+            Assert.Equal(-1, dll.getRealIP(Lan.PC_IP, ref strResult));
+            Assert.Equal("电脑IP与设置的IP不匹配", strResult);
+            Assert.Equal(-2, dll.getRealIP("10.77.0.99", ref strResult));
+        }
+
+        [Fact]
+        public void SetLanguage_SwitchesMessages()
+        {
+            string strResult = "";
+            try
+            {
+                dll.setLanguage(eLangurage.eLangurage_EN);
+                dll.getRealIP(Lan.PC_IP, ref strResult);
+                Assert.Equal("The PC's IP does not match the IP set", strResult);
+            }
+            finally
+            {
+                dll.setLanguage(eLangurage.eLangurage_zh);
+            }
+            dll.getRealIP(Lan.PC_IP, ref strResult);
+            Assert.Equal("电脑IP与设置的IP不匹配", strResult);
+        }
+    }
+}
