@@ -74,17 +74,13 @@ namespace SNDevice_DLL_Space
             }
         }
 
+        //与读命令同一格式，没有通道号
         private string getOrder(string strCmd)
         {
-            string strDollar;
-            UtilConverter.ASCITOHex("$", out strDollar);
-            string strCommod;
-            UtilConverter.ASCITOHex(strCmd, out strCommod);
-            string strStar;
-            UtilConverter.ASCITOHex("*", out strStar);
-            string strCheck;
-            UtilConverter.GetCheckNum(strCommod, out strCheck);
-            return strDollar + strCommod + strStar + strCheck + "0D0A";
+            string strNoChannel = "";
+            string strOrder;
+            DataSource.ToOrderRead(strCmd, ref strNoChannel, out strOrder);
+            return strOrder;
         }
     }
 }
