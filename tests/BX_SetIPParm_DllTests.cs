@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Windows.Forms;
 using BX_SetIPParm_Dll_space;
 using BX_struct_space;
 using TriggerCh1_Dll_Space;
@@ -74,6 +75,36 @@ namespace TriggerCh1.Tests
             finally
             {
                 SetNewIP(ipBlock, Lan.BOARD_IP, Lan.BOARD_PORT);
+            }
+        }
+
+        [Fact]
+        public void Form1_FindThenRead()
+        {
+            Form1 frm = new Form1();
+            frm.Show();
+            try
+            {
+                ListView listView_IP = (ListView)frm.Controls.Find("listView_IP", true)[0];
+                Control textBox_IP = frm.Controls.Find("textBox_IP", true)[0];
+                Control textBox_Port = frm.Controls.Find("textBox_Port", true)[0];
+
+                ((Button)frm.Controls.Find("btn_Find", true)[0]).PerformClick();
+                Assert.True(Lan.Pump(() => { Application.DoEvents(); return listView_IP.Items.Count > 0; }), "no module listed");
+                ListViewItem item = listView_IP.Items[0];
+                Assert.Equal(Lan.BOARD_IP, item.SubItems[0].Text);
+                Assert.Equal(Lan.BOARD_PORT.ToString(), item.SubItems[1].Text);
+                Assert.Equal(Lan.BOARD_MAC.Replace(":", "").ToUpper(), item.SubItems[2].Text.Replace(" ", ""));
+
+                item.Selected = true;
+                ((Button)frm.Controls.Find("btn_Read", true)[0]).PerformClick();
+                Assert.True(Lan.Pump(() => { Application.DoEvents(); return textBox_Port.Text != ""; }), "no parameters read");
+                Assert.Equal(Lan.BOARD_IP, textBox_IP.Text);
+                Assert.Equal(Lan.BOARD_PORT.ToString(), textBox_Port.Text);
+            }
+            finally
+            {
+                frm.Close();
             }
         }
 
