@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using System.Net.Sockets;
 using System.Windows.Forms;
 using BX_SetIPParm_Dll_space;
 using BX_struct_space;
@@ -101,6 +102,42 @@ namespace TriggerCh1.Tests
                 Assert.True(Lan.Pump(() => { Application.DoEvents(); return textBox_Port.Text != ""; }), "no parameters read");
                 Assert.Equal(Lan.BOARD_IP, textBox_IP.Text);
                 Assert.Equal(Lan.BOARD_PORT.ToString(), textBox_Port.Text);
+            }
+            finally
+            {
+                frm.Close();
+            }
+        }
+
+        [Fact]
+        public void Form1_Find_35ByteRecordsListedOnce()
+        {
+            Form1 frm = new Form1();
+            frm.Show();
+            try
+            {
+                ListView listView_IP = (ListView)frm.Controls.Find("listView_IP", true)[0];
+                ((Button)frm.Controls.Find("btn_Find", true)[0]).PerformClick();
+                Assert.True(Lan.Pump(() => { Application.DoEvents(); return listView_IP.Items.Count > 0; }), "no module listed");
+                //另两个模块用35字节的记录回答搜索：MAC在0-5，IP倒序在13-16，端口在17-18
+                using (UdpClient udp = new UdpClient())
+                {
+                    foreach (byte nLast in new byte[] { 51, 52 })
+                    {
+                        byte[] rec = new byte[35];
+                        rec[5] = nLast;
+                        rec[13] = nLast;
+                        rec[15] = 77;
+                        rec[16] = 10;
+                        rec[17] = 0xD0;
+                        rec[18] = 0x07;
+                        int nCount = listView_IP.Items.Count;
+                        udp.Send(rec, rec.Length, Lan.PC_IP, 1501);
+                        Lan.Pump(() => { Application.DoEvents(); return listView_IP.Items.Count > nCount; });
+                    }
+                }
+                Assert.Equal(new[] { Lan.BOARD_IP, "10.77.0.51", "10.77.0.52" },
+                    listView_IP.Items.Cast<ListViewItem>().Select(item => item.SubItems[0].Text));
             }
             finally
             {

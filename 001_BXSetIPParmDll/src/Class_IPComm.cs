@@ -42,11 +42,13 @@ namespace BX_SetIPParm_Dll_space
             int nresult = -2;
             IPAddress ip = IPAddress.Parse(strIP);
 
-            Ping ping = new Ping();
-            PingReply priResult = ping.Send(ip);
-            if(priResult.Status == IPStatus.Success)
+            using (Ping ping = new Ping())
             {
-                nresult = 0;
+                PingReply priResult = ping.Send(ip);
+                if(priResult.Status == IPStatus.Success)
+                {
+                    nresult = 0;
+                }
             }
             return nresult;
         }
@@ -57,7 +59,7 @@ namespace BX_SetIPParm_Dll_space
             {
                 string[] str1 = strIP1.Split('.');
                 string[] str2 = strIP2.Split('.');
-                if(str1[2] == str2[2])
+                if(str1[0] == str2[0] && str1[1] == str2[1] && str1[2] == str2[2])
                 {
                     result= true;
                 }

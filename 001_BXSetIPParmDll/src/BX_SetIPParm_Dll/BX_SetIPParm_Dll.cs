@@ -165,6 +165,7 @@ namespace BX_SetIPParm_Dll_space
                 resManagerA = new ResourceManager(typeof(Resource_EN));
             }
 
+            frm.Dispose();
             frm = new Form1();
         }
     }

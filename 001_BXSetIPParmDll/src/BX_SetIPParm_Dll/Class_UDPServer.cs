@@ -230,6 +230,11 @@ namespace BX_SetIPParm_Dll_space
                 m_RemoteEP = new IPEndPoint(m_GroupAddress_S, Class_UDPServer.RemotePort);
 
                 //socket初始化
+                if (this.ReceiveSocketArgs != null)
+                {
+                    this.ReceiveSocketArgs.Dispose();
+                    this.SendSocketArgs.Dispose();
+                }
                 this.receivebuffer = new byte[1024];
                 this.ReceiveSocketArgs = new SocketAsyncEventArgs();
                 ReceiveSocketArgs.RemoteEndPoint = m_LocalEP;
@@ -272,6 +277,7 @@ namespace BX_SetIPParm_Dll_space
                 }
                 sb.Append("\r\n");
                 info.putoutCommInfo_NoTime(sb.ToString());
+                lock (bufRecvRead)//定时器线程发送时也调用StartReceive
                 if ((nrecvReadIndex + e.BytesTransferred) < 1024)
                 {
                     Buffer.BlockCopy(e.Buffer, 0, bufRecvRead, nrecvReadIndex, e.BytesTransferred);
@@ -511,6 +517,7 @@ namespace BX_SetIPParm_Dll_space
         }
         public void StartReceive()
         {
+            lock (bufRecvRead)
             try
             {
                 if (bFindDevice)
@@ -520,12 +527,15 @@ namespace BX_SetIPParm_Dll_space
                     {
                         List<IPBlock> list12 = AddIPInfoTodataGrid(bufRecvRead, 35, LocalIP);
                         delegateRecvfromUDPClient(list12, 0);
+                        nrecvReadIndex = 0;
+                        nBytesTransferred = 0;
                     }
                     if (nBytesTransferred != 0 && (nrecvReadIndex % 36) == 0)
                     {
                         List<IPBlock> list13 = AddIPInfoTodataGrid_new1(bufRecvRead, 36, LocalIP);
                         delegateRecvfromUDPClient(list13, 0);
                         nrecvReadIndex = 0;
+                        nBytesTransferred = 0;
                     }
                 }
                 if (breadParm)
