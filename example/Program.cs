@@ -112,8 +112,12 @@ namespace TriggerCh1_Example
 
         static string Send(string strOrder)
         {
-            dll.SendData(strOrder);
             string strReply;
+            //上一条命令迟到的回复不算这一条的
+            while (replies.TryTake(out strReply))
+            {
+            }
+            dll.SendData(strOrder);
             return replies.TryTake(out strReply, 3000) ? strReply : "没有回复";
         }
 

@@ -182,6 +182,23 @@ namespace TriggerCh1.Tests
         }
 
         [Fact]
+        public void JudgeString_FramesAcrossReceives()
+        {
+            Class_MyJudgeString judge = new Class_MyJudgeString();
+            judge.strOper = "02";
+            //一帧分两次收到
+            Assert.Equal("返回不正确：没有包尾", judge.RecvRightString("2430324141"));
+            Assert.Equal("OK-heart", judge.RecvRightString("41412a30320D0A"));
+            //校验错的帧后面跟着正确的帧
+            Assert.Equal("OK-heart", judge.RecvRightString("243032414141412a30330D0A" + "243032414141412a30320D0A"));
+            //包头之前有上一帧剩下的包尾
+            Assert.Equal("OK-heart", judge.RecvRightString("0D0A" + "243032414141412a30320D0A"));
+            //太短的帧之后，下一帧照样解析
+            judge.RecvRightString("243032" + "0D0A");
+            Assert.Equal("OK-heart", judge.RecvRightString("243032414141412a30320D0A"));
+        }
+
+        [Fact]
         public void JudgeReadInfor_Checksum()
         {
             //"$00" 01 00 "*" 校验 回车换行

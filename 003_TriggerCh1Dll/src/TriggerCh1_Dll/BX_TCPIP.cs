@@ -41,6 +41,10 @@ namespace TriggerCh1_Dll_Space
                 tbxPort = tbxPortIn;
 
                 IPEndPoint point = new IPEndPoint(mIP, mPort);
+                if (tcpClient != null)
+                {
+                    tcpClient.Close();//重连时关掉原来的连接
+                }
                 tcpClient = new TcpClient();
                 tcpClient.Connect(point);
 
@@ -69,6 +73,7 @@ namespace TriggerCh1_Dll_Space
                     int index = netStream.Read(bytes, 0, bytes.Length); // 读取数据
                     if (index == 0)
                     {
+                        client.Close();
                         return;
                     }
                     string receiveStr = toHex(bytes, index);
@@ -89,6 +94,7 @@ namespace TriggerCh1_Dll_Space
                 }
                 catch (Exception)
                 {
+                    client.Close();
                     return;
                 }
             }

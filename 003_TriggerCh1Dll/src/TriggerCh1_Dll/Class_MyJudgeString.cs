@@ -35,16 +35,11 @@ namespace TriggerCh1_Dll_Space
                     int cmdbegin = strRecv.IndexOf(headertt);//返回命令符在recv中的位置
                     if (cmdbegin != -1)
                     {
-                        int end = strRecv.IndexOf(strTail);//返回包尾在recv中的位置
+                        int end = strRecv.IndexOf(strTail, begin);//返回包尾在recv中的位置
                         if (end == -1)
                         {
                             result = "返回不正确：没有包尾";
-                            strRecv = strRecv.Substring(begin + 2);//去掉指向recv中无用的部分
-                            if (strRecv.Length < 8) //如果不足8则是无用的，$导入strRecv的值将在这个作用下消失
-                            {
-                                return result;
-                            }
-                            AnalysisRecvString(ref strRecv);
+                            strRecv = strRecv.Substring(begin);//去掉包头前无用的部分，包尾在下次收到的数据里
                         }
                         else
                         {
@@ -101,7 +96,8 @@ namespace TriggerCh1_Dll_Space
                                 {
                                     return result;
                                 }
-                                AnalysisRecvString(ref strRecv);
+                                string strNext = AnalysisRecvString(ref strRecv);//后面还有正确的帧时，返回它的结果
+                                result = (strNext == "" || strNext.StartsWith("返回不正确")) ? result : strNext;
                             }
                         }
                     }
@@ -113,18 +109,20 @@ namespace TriggerCh1_Dll_Space
                         {
                             return result;
                         }
-                        AnalysisRecvString(ref strRecv);
+                        string strNext = AnalysisRecvString(ref strRecv);//后面还有正确的帧时，返回它的结果
+                        result = (strNext == "" || strNext.StartsWith("返回不正确")) ? result : strNext;
                     }
                 }
                 else
                 {
                     result = "返回不正确：没有包头";
-
+                    strRecv = "";//没有包头的数据无用
                 }
 
             }
             catch (Exception)
             {
+                strRecv = "";//帧不完整，丢掉
             }
             return result;
         }
@@ -141,7 +139,7 @@ namespace TriggerCh1_Dll_Space
                 int begin = strRecv.IndexOf(headeregin);//返回包头在recv中的位置
                 if (begin != -1)
                 {
-                    int end = strRecv.IndexOf(strTail);//返回包尾在recv中的位置
+                    int end = strRecv.IndexOf(strTail, begin);//返回包尾在recv中的位置
                     if (end != -1)
                     {
                         string cmdtt = "";
@@ -202,7 +200,8 @@ namespace TriggerCh1_Dll_Space
                                 {
                                     return result;
                                 }
-                                AnalysisRecvString(ref strRecv);
+                                string strNext = AnalysisRecvString(ref strRecv);//后面还有正确的帧时，返回它的结果
+                                result = (strNext == "" || strNext.StartsWith("返回不正确")) ? result : strNext;
                             }
                         }
                         else
@@ -213,30 +212,27 @@ namespace TriggerCh1_Dll_Space
                             {
                                 return result;
                             }
-                            AnalysisRecvString(ref strRecv);
+                            string strNext = AnalysisRecvString(ref strRecv);//后面还有正确的帧时，返回它的结果
+                            result = (strNext == "" || strNext.StartsWith("返回不正确")) ? result : strNext;
                         }
 
                     }
                     else
                     {
                         result = "返回不正确：没有包尾";
-                        strRecv = strRecv.Substring(begin + 2);//去掉指向recv中无用的部分
-                        if (strRecv.Length < 8) //如果不足8则是无用的，$导入strRecv的值将在这个作用下消失
-                        {
-                            return result;
-                        }
-                        AnalysisRecvString(ref strRecv);
+                        strRecv = strRecv.Substring(begin);//去掉包头前无用的部分，包尾在下次收到的数据里
                     }
                 }
                 else
                 {
                     result = "返回不正确：没有包头";
-
+                    strRecv = "";//没有包头的数据无用
                 }
 
             }
             catch (Exception)
             {
+                strRecv = "";//帧不完整，丢掉
             }
             return result;
         }
@@ -377,7 +373,9 @@ namespace TriggerCh1_Dll_Space
 
                 string headeregin = "";
                 UtilConverter.ASCITOHex(strOper, out headeregin);
-                int begin = strRecv.IndexOf(strRecvHeader);//返回包头在recv中的位置
+                string strHeaderHex = "";
+                UtilConverter.ASCITOHex(strRecvHeader, out strHeaderHex);
+                int begin = strRecv.IndexOf(strHeaderHex);//返回包头在recv中的位置
                 if (begin != -1)
                 {
                     int cmdbegin = strRecv.IndexOf(headeregin);//返回命令符在recv中的位置
@@ -537,6 +535,7 @@ namespace TriggerCh1_Dll_Space
                         else if (SendMode.Equals("5"))
                         {
                             eMode = eTriggerMode.TrigLevel;
+                            stuTriggerParmRead.eMode = eTriggerMode.TrigLevel;
                         }
 
                         string TrigerMode;

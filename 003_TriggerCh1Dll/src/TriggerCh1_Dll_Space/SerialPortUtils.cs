@@ -294,7 +294,6 @@ namespace TriggerCh1_Dll_Space
                         StopBit = System.IO.Ports.StopBits.Two;
                         break;
                 }
-                flag = true;
             }
             else
             {

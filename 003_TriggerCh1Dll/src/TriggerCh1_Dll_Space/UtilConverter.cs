@@ -172,7 +172,7 @@ namespace TriggerCh1_Dll_Space
         {
             hexString = hexString.Replace(" ", "");
             if ((hexString.Length % 2) != 0)
-                hexString += " ";
+                hexString += "0";
             byte[] bytes = new byte[hexString.Length / 2];
             for (int i = 0; i < bytes.Length; i++)
                 bytes[i] = Convert.ToByte(hexString.Substring(i * 2, 2), 16);

@@ -11,7 +11,7 @@ namespace TriggerCh1_Space
         {
             InitializeComponent();
             comboBox_Baud.ItemsSource = new string[] { "9600", "19200", "38400", "57600", "115200" };
-            comboBox_StopBit.ItemsSource = new string[] { "None", "1", "1.5", "2" };
+            comboBox_StopBit.ItemsSource = new string[] { "1", "1.5", "2" };
             comboBox_CheckBit.ItemsSource = new string[] { "None", "Even", "Odd", "Mark", "Space" };
             comboBox_DataBit.ItemsSource = new string[] { "5", "6", "7", "8" };
         }
