@@ -113,6 +113,7 @@ namespace TriggerCh1_Space
             if (dll.openSerialPort(strPortName, bauValue, stopBit, checkBit, dataBit) == true)
             {
                 lblError2.Content = "打开串口成功";
+                bPortconnect = true;
                 CloseSerial.IsEnabled = true;
                 OpenSerial.IsEnabled = false;
                 heartOrder_TCPIP.Start();
@@ -128,6 +129,7 @@ namespace TriggerCh1_Space
             if (dll.closeSerialPort() == true)
             {
                 lblError2.Content = "";
+                bPortconnect = false;
                 CloseSerial.IsEnabled = false;
                 OpenSerial.IsEnabled = true;
                 heartOrder_TCPIP.Stop();
@@ -509,7 +511,12 @@ namespace TriggerCh1_Space
                 return;
             }
 
-            int port = int.Parse(tbxPort.Text.Trim());
+            int port;
+            if (!int.TryParse(tbxPort.Text.Trim(), out port))
+            {
+                MessageBox.Show("无效的端口号");
+                return;
+            }
             bTCPIPconnect = dll.connectTCPIP(strInputIP, port);
             if (bTCPIPconnect)
             {
@@ -529,6 +536,7 @@ namespace TriggerCh1_Space
                 Thread.Sleep(100);
                 bSN = false;
                 heartStatute.Fill = Brushes.Green;
+                heartOrder_TCPIP.Start();
 
 
             }
@@ -536,9 +544,9 @@ namespace TriggerCh1_Space
 
         private void btn_TCPClose_Click(object sender, RoutedEventArgs e)
         {
-            bTCPIPconnect = dll.UnconnectTCP();
+            bTCPIPconnect = !dll.UnconnectTCP();
 
-            if (bTCPIPconnect)
+            if (!bTCPIPconnect)
             {
                 lblError.Content = "网口关闭";
                 btn_TCPConnect.IsEnabled = true;
@@ -793,8 +801,8 @@ namespace TriggerCh1_Space
                 dll.setCH(strch);
                 string strInfor = dll.getReadData();
                 textBox_data.Text = strInfor;
+                bRead = true;//回复可能在SendData返回前就到了
                 dll.SendData(strInfor);
-                bRead = true;
             }
             catch (System.Exception)
             {
