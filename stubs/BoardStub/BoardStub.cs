@@ -222,7 +222,7 @@ namespace BoardStub
             return null;
         }
 
-        //搜索的回复：36字节，格式见 Class_UDPServer.AddIPInfoTodataGrid_new1
+        //搜索的回复：36字节，格式见 Class_UDPServer.getIPBlocks_36
         static byte[] Record()
         {
             byte[] rec = new byte[36];
@@ -244,7 +244,7 @@ namespace BoardStub
             return rec;
         }
 
-        //读参数的回复：180字节，格式见 Class_UDPServer.AddIPInfoTodataGrid_new2
+        //读参数的回复：180字节，格式见 Class_UDPServer.getIPBlock_Parm
         static byte[] ReadBlock()
         {
             byte[] blk = new byte[180];

@@ -289,7 +289,7 @@ namespace BX_SetIPParm_Dll_space
             }
             this.StartReceive();
         }
-        private IPBlock AddIPInfoTodataGrid_new2(byte[] bufparm)
+        private IPBlock getIPBlock_Parm(byte[] bufparm)
         {
             IPBlock info = new IPBlock();
 
@@ -333,7 +333,7 @@ namespace BX_SetIPParm_Dll_space
             }
             return sb;
         }
-        private List<IPBlock> AddIPInfoTodataGrid_new1(byte[] pBuf, int nSlength, IPAddress LocalIPIn)
+        private List<IPBlock> getIPBlocks_36(byte[] pBuf, int nSlength, IPAddress LocalIPIn)
         {
             List<IPBlock> list = new List<IPBlock>();
 
@@ -428,7 +428,7 @@ namespace BX_SetIPParm_Dll_space
         /// <param name="nSlength"></param>
         /// <param name="LocalIPIn"></param>
         /// <returns></returns>
-        private List<IPBlock> AddIPInfoTodataGrid(byte[] pBuf, int nSlength, IPAddress LocalIPIn)
+        private List<IPBlock> getIPBlocks_35(byte[] pBuf, int nSlength, IPAddress LocalIPIn)
         {
             List<IPBlock> list = new List<IPBlock>();
 
@@ -525,15 +525,15 @@ namespace BX_SetIPParm_Dll_space
 
                     if (nBytesTransferred != 0 && (nrecvReadIndex % 35) == 0)
                     {
-                        List<IPBlock> list12 = AddIPInfoTodataGrid(bufRecvRead, 35, LocalIP);
-                        delegateRecvfromUDPClient(list12, 0);
+                        List<IPBlock> list = getIPBlocks_35(bufRecvRead, 35, LocalIP);
+                        delegateRecvfromUDPClient(list, 0);
                         nrecvReadIndex = 0;
                         nBytesTransferred = 0;
                     }
                     if (nBytesTransferred != 0 && (nrecvReadIndex % 36) == 0)
                     {
-                        List<IPBlock> list13 = AddIPInfoTodataGrid_new1(bufRecvRead, 36, LocalIP);
-                        delegateRecvfromUDPClient(list13, 0);
+                        List<IPBlock> list = getIPBlocks_36(bufRecvRead, 36, LocalIP);
+                        delegateRecvfromUDPClient(list, 0);
                         nrecvReadIndex = 0;
                         nBytesTransferred = 0;
                     }
@@ -543,7 +543,7 @@ namespace BX_SetIPParm_Dll_space
                     if (nrecvReadIndex == 180 || nrecvReadIndex == 567)
                     {
                         //获取参数
-                        IPBlock info = AddIPInfoTodataGrid_new2(bufRecvRead);
+                        IPBlock info = getIPBlock_Parm(bufRecvRead);
                         List<IPBlock> list = new List<IPBlock>();
                         list.Add(info);
                         delegateRecvfromUDPClient(list,1);
