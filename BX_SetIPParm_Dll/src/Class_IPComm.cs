@@ -16,13 +16,11 @@ namespace BX_SetIPParm_Dll_space
         {
 
             List<string> ipList = new List<string>();
-            string AddressIP = string.Empty;
             foreach (IPAddress _IPAddress in Dns.GetHostAddresses(Dns.GetHostName()))
             {
-                if (_IPAddress.AddressFamily.ToString() == "InterNetwork")
+                if (_IPAddress.AddressFamily == AddressFamily.InterNetwork)
                 {
-                    AddressIP = _IPAddress.ToString();
-                    ipList.Add(AddressIP);
+                    ipList.Add(_IPAddress.ToString());
 
                 }
             }

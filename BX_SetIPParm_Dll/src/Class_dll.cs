@@ -402,12 +402,12 @@ namespace BX_SetIPParm_Dll_space
                 buffer[71] = (byte)0x01;
                 buffer[72] = (byte)0x00;
                 buffer[73] = (byte)0x80;
-                buffer[74] = (byte)macBytes[0];
-                buffer[75] = (byte)macBytes[1];
-                buffer[76] = (byte)macBytes[2];
-                buffer[77] = (byte)macBytes[3];
-                buffer[78] = (byte)macBytes[4];
-                buffer[79] = (byte)macBytes[5];
+                buffer[74] = macBytes[0];
+                buffer[75] = macBytes[1];
+                buffer[76] = macBytes[2];
+                buffer[77] = macBytes[3];
+                buffer[78] = macBytes[4];
+                buffer[79] = macBytes[5];
                 buffer[80] = (byte)0xde;
                 buffer[81] = (byte)0xde;
                 buffer[82] = (byte)0x43;
@@ -722,7 +722,7 @@ namespace BX_SetIPParm_Dll_space
 
 
 
-                cls_UDPServer.SendAsync(iPBlockIn.IP_Address_Local, 22, buffer);
+                cls_UDPServer.SendAsync(iPBlockIn.IP_Address_Local, buffer.Length, buffer);
                 return;
             }
             catch

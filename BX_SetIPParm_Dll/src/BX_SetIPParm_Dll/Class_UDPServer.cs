@@ -225,7 +225,7 @@ namespace BX_SetIPParm_Dll_space
                 my_socket = new Socket(AddressFamily.InterNetwork, SocketType.Dgram, ProtocolType.Udp);
                 my_socket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.Broadcast, 1);
                 my_socket.Bind(m_LocalEP);
-                m_GroupAddress_S = IPAddress.Parse("255.255.255.255");
+                m_GroupAddress_S = IPAddress.Broadcast;
 
                 m_RemoteEP = new IPEndPoint(m_GroupAddress_S, Class_UDPServer.RemotePort);
 
@@ -278,7 +278,7 @@ namespace BX_SetIPParm_Dll_space
                 sb.Append("\r\n");
                 info.putoutCommInfo_NoTime(sb.ToString());
                 lock (bufRecvRead)//定时器线程发送时也调用StartReceive
-                if ((nrecvReadIndex + e.BytesTransferred) < 1024)
+                if ((nrecvReadIndex + e.BytesTransferred) < bufRecvRead.Length)
                 {
                     Buffer.BlockCopy(e.Buffer, 0, bufRecvRead, nrecvReadIndex, e.BytesTransferred);
                     nrecvReadIndex += e.BytesTransferred;
