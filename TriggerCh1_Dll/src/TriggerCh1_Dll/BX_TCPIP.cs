@@ -13,23 +13,23 @@ namespace TriggerCh1_Dll_Space
         internal  delegateRecvInfo1 _recv1;
         internal delegateRecvStatus _recvStatus;
         private TcpClient tcpClient; //TCP网络节点 对象
-        private string tbxIP;
-        private string tbxPort;
+        private string strIP;
+        private string strPort;
         internal Class_MyJudgeString cls_myJudgeString = new Class_MyJudgeString();
         internal bool bgetDeviceVersion = false;
         /// <summary>
         /// 连接IO板网络
         /// </summary>
         /// <returns></returns>
-        internal bool connectTCP(string tbxIPIn, string tbxPortIn)
+        internal bool connectTCP(string strIPIn, string strPortIn)
         {
             IPAddress mIP;
-            if (!IPAddress.TryParse(tbxIPIn, out mIP))
+            if (!IPAddress.TryParse(strIPIn, out mIP))
             {
                 return false;
             }
             ushort mPort;
-            if (!ushort.TryParse(tbxPortIn, out mPort))
+            if (!ushort.TryParse(strPortIn, out mPort))
             {
                 return false;
             }
@@ -37,8 +37,8 @@ namespace TriggerCh1_Dll_Space
             try
             {
                 
-                tbxIP = tbxIPIn;
-                tbxPort = tbxPortIn;
+                strIP = strIPIn;
+                strPort = strPortIn;
 
                 IPEndPoint point = new IPEndPoint(mIP, mPort);
                 if (tcpClient != null)
@@ -113,7 +113,7 @@ namespace TriggerCh1_Dll_Space
         {
             if (!tcpClient.Connected)
             {
-                connectTCP(tbxIP, tbxPort);
+                connectTCP(strIP, strPort);
                 return;
             }
 
@@ -127,11 +127,10 @@ namespace TriggerCh1_Dll_Space
             Program.TempStr = Program.TempStr.Replace(" ", "");
             string tt = string.Empty;
             Program.TempByte = new byte[Program.TempStr.Length / 2];
-            bool t = false;
             for (int i = 0; i < Program.TempStr.Length / 2; i++)
             {
                 tt = Program.TempStr.Substring(i * 2, 2);
-                t = byte.TryParse(tt, System.Globalization.NumberStyles.HexNumber, System.Globalization.NumberFormatInfo.InvariantInfo, out Program.TempByte[i]);
+                byte.TryParse(tt, System.Globalization.NumberStyles.HexNumber, System.Globalization.NumberFormatInfo.InvariantInfo, out Program.TempByte[i]);
             }
             return Program.TempByte;
         }
@@ -161,7 +160,7 @@ namespace TriggerCh1_Dll_Space
             {
                 if (!tcpClient.Connected)
                 {
-                    if (!connectTCP(tbxIP, tbxPort))
+                    if (!connectTCP(strIP, strPort))
                     {
                         return false;
                     }

@@ -24,15 +24,15 @@ namespace TriggerCh1_Dll_Space
             string result = "";
             try
             {
-                string headertt = "";
-                UtilConverter.ASCITOHex(strOper, out headertt);
-                string headeregin = "";
-                UtilConverter.ASCITOHex(strRecvHeader, out headeregin);
+                string cmdtt = "";
+                UtilConverter.ASCITOHex(strOper, out cmdtt);
+                string strHeaderHex = "";
+                UtilConverter.ASCITOHex(strRecvHeader, out strHeaderHex);
 
-                int begin = strRecv.IndexOf(headeregin);//返回包头在recv中的位置
+                int begin = strRecv.IndexOf(strHeaderHex);//返回包头在recv中的位置
                 if (begin != -1)
                 {
-                    int cmdbegin = strRecv.IndexOf(headertt);//返回命令符在recv中的位置
+                    int cmdbegin = strRecv.IndexOf(cmdtt);//返回命令符在recv中的位置
                     if (cmdbegin != -1)
                     {
                         int end = strRecv.IndexOf(strTail, begin);//返回包尾在recv中的位置
@@ -131,12 +131,10 @@ namespace TriggerCh1_Dll_Space
             string result = "";
             try
             {
-                string headertt = "";
-                UtilConverter.ASCITOHex(strOper, out headertt);
-                string headeregin = "";
-                UtilConverter.ASCITOHex(strRecvHeader, out headeregin);
+                string strHeaderHex = "";
+                UtilConverter.ASCITOHex(strRecvHeader, out strHeaderHex);
 
-                int begin = strRecv.IndexOf(headeregin);//返回包头在recv中的位置
+                int begin = strRecv.IndexOf(strHeaderHex);//返回包头在recv中的位置
                 if (begin != -1)
                 {
                     int end = strRecv.IndexOf(strTail, begin);//返回包尾在recv中的位置
@@ -371,29 +369,29 @@ namespace TriggerCh1_Dll_Space
                     return result;
                 }
 
-                string headeregin = "";
-                UtilConverter.ASCITOHex(strOper, out headeregin);
+                string cmdtt = "";
+                UtilConverter.ASCITOHex(strOper, out cmdtt);
                 string strHeaderHex = "";
                 UtilConverter.ASCITOHex(strRecvHeader, out strHeaderHex);
                 int begin = strRecv.IndexOf(strHeaderHex);//返回包头在recv中的位置
                 if (begin != -1)
                 {
-                    int cmdbegin = strRecv.IndexOf(headeregin);//返回命令符在recv中的位置
+                    int cmdbegin = strRecv.IndexOf(cmdtt);//返回命令符在recv中的位置
                     if (cmdbegin != -1)
                     {
-                        string saaa = strRecv.Substring(begin + 2, 4);
-                        string d1 = saaa.Substring(0, 2);
-                        string d2 = saaa.Substring(2, 2);
-                        string daa = d2 + d1;
-                        int N = Convert.ToInt32(daa, 16) * 2;//N中是数据区加上dd的长度
+                        string strLengthField = strRecv.Substring(begin + 2, 4);
+                        string d1 = strLengthField.Substring(0, 2);
+                        string d2 = strLengthField.Substring(2, 2);
+                        string strLength = d2 + d1;
+                        int N = Convert.ToInt32(strLength, 16) * 2;//N中是数据区加上dd的长度
                         if (begin + N + 2 + 4 > strRecv.Length)
                         {
                             return "返回不正确 长度不够"; ;
 
                         }
-                        string strsc = strRecv.Substring(begin + 2 + 4, N - 2);
+                        string checkContent = strRecv.Substring(begin + 2 + 4, N - 2);
                         string getCheckNum;
-                        GetCheckNum2(strsc, out getCheckNum);
+                        GetCheckNum2(checkContent, out getCheckNum);
                         if (getCheckNum == strRecv.Substring(begin + N + 4))
                         {
                             string eff = strRecv.Substring(begin + N + 2 + 4 - 4, 2);
@@ -478,7 +476,7 @@ namespace TriggerCh1_Dll_Space
         {
             try
             {
-                string temp_str = UtilConverter.DivisonStr(str, 2, 4);
+                string cmd_str = UtilConverter.DivisonStr(str, 2, 4);
                 string Ch_str = UtilConverter.DivisonStr(str, 6, 4);
                 string RuleMode_str = UtilConverter.DivisonStr(str, 10, 2);
                 string TriggerMode_str = UtilConverter.DivisonStr(str, 12, 2);
@@ -493,13 +491,13 @@ namespace TriggerCh1_Dll_Space
                 string linenum_str = UtilConverter.DivisonStr(str, 58, 16);
                 string lineperframe_str = UtilConverter.DivisonStr(str, 74, 16);
                 string firstframedelay_str = UtilConverter.DivisonStr(str, 90, 12);
-                string lineframe_str = UtilConverter.DivisonStr(str, 102, 4);
-                string frameframe_str = UtilConverter.DivisonStr(str, 106, 4);
+                string linedelay_str = UtilConverter.DivisonStr(str, 102, 4);
+                string framedelay_str = UtilConverter.DivisonStr(str, 106, 4);
 
                 string CheckNum_str = UtilConverter.DivisonStr(str, 112, 4);
-                string checkcontent_str = temp_str + Ch_str + RuleMode_str + TriggerMode_str + Source_str + PhaseMode_Str + FreqMode_str + dis_str + Sourcepolar_str
+                string checkcontent_str = cmd_str + Ch_str + RuleMode_str + TriggerMode_str + Source_str + PhaseMode_Str + FreqMode_str + dis_str + Sourcepolar_str
                             + sourcefre_str + LinePulseWidth_str + FramePulseWidth_str + linenum_str + lineperframe_str + firstframedelay_str
-                            + lineframe_str + frameframe_str;
+                            + linedelay_str + framedelay_str;
                 string checkjieguo;
                 UtilConverter.GetCheckNum(checkcontent_str, out checkjieguo);
                 if (checkjieguo.Equals(CheckNum_str))
@@ -610,10 +608,10 @@ namespace TriggerCh1_Dll_Space
                         UtilConverter.HexToASCII(ref firstframedelay_str, out FirstFrameDelay);
                         nFirstFrameDelay = Convert.ToInt32(FirstFrameDelay, 16);
                         string lineDelay;
-                        UtilConverter.HexToASCII(ref lineframe_str, out lineDelay);
+                        UtilConverter.HexToASCII(ref linedelay_str, out lineDelay);
                         nLineDelay = Convert.ToInt32(lineDelay, 16);
                         string FrameDelay;
-                        UtilConverter.HexToASCII(ref frameframe_str, out FrameDelay);
+                        UtilConverter.HexToASCII(ref framedelay_str, out FrameDelay);
                         nFrameDelay = Convert.ToInt32(FrameDelay, 16);
                         DataSource.isRead = false;
 

@@ -13,7 +13,7 @@ namespace TriggerCh1_Dll_Space
             string Result = "";
             string headertt = "";
             string cmdtt = "";
-            string wIopenStatus_hex = "";
+            string FilterDelay_hex = "";
             string checknumEnd = "";
             string checknumend = "3041";
             string Send_Tail = "0D0A";
@@ -21,12 +21,12 @@ namespace TriggerCh1_Dll_Space
             UtilConverter.ASCITOHex("$", out headertt);
             UtilConverter.ASCITOHex("*", out checknumEnd);
             UtilConverter.ASCITOHex(cmdIn, out cmdtt);
-            string strCHnum=UtilConverter.IntToHex(nfilterdelayIn.ToString(),4);
-            UtilConverter.ASCITOHex(strCHnum, out wIopenStatus_hex);
+            string FilterDelay=UtilConverter.IntToHex(nfilterdelayIn.ToString(),4);
+            UtilConverter.ASCITOHex(FilterDelay, out FilterDelay_hex);
 
-            Result = headertt + cmdtt + wIopenStatus_hex + checknumEnd;
+            Result = headertt + cmdtt + FilterDelay_hex + checknumEnd;
 
-            string checknumCon = cmdtt + wIopenStatus_hex;
+            string checknumCon = cmdtt + FilterDelay_hex;
             UtilConverter.GetCheckNum(checknumCon, out checknumend); 
 
             Result = Result + checknumend + Send_Tail;
@@ -167,20 +167,20 @@ namespace TriggerCh1_Dll_Space
                 //输入字符串转换
                 string head;
                 string End;
-                string checknumEnd = "0D0A";
-                string checknumend;
-                UtilConverter.ASCITOHex(ChanleNum,out checknumend);
+                string Send_Tail = "0D0A";
+                string CHnum_hex;
+                UtilConverter.ASCITOHex(ChanleNum,out CHnum_hex);
 
                 UtilConverter.ASCITOHex("$", out head);
                 UtilConverter.ASCITOHex("*", out End);
                 string com;
                 UtilConverter.ASCITOHex(Cmd, out com);
-                Datapack = head + com + checknumend + End;               
+                Datapack = head + com + CHnum_hex + End;               
                 string Checknum;
-                string CheckConteng = com + checknumend;
+                string CheckConteng = com + CHnum_hex;
                 UtilConverter.GetCheckNum(CheckConteng, out Checknum);
                
-                Datapack = Datapack + Checknum + checknumEnd;
+                Datapack = Datapack + Checknum + Send_Tail;
                
             }
             catch (Exception )
@@ -195,21 +195,20 @@ namespace TriggerCh1_Dll_Space
                 //输入字符串转换
                 string head;
                 string End;
-                string checknumEnd = "0D0A";
-                string checknumend;
-                UtilConverter.ASCITOHex(ChanleNum, out checknumend);
+                string Send_Tail = "0D0A";
+                string CHnum_hex;
+                UtilConverter.ASCITOHex(ChanleNum, out CHnum_hex);
 
                 UtilConverter.ASCITOHex("$", out head);
                 UtilConverter.ASCITOHex("*", out End);
                 string com;
                 UtilConverter.ASCITOHex(CmdIn, out com);
-                UtilConverter.ASCITOHex(ChanleNum, out checknumend);
-                Datapack = head + com + checknumend + End;
+                Datapack = head + com + CHnum_hex + End;
                 string Checknum;
-                string CheckConteng = com + checknumend;
+                string CheckConteng = com + CHnum_hex;
                 UtilConverter.GetCheckNum(CheckConteng, out Checknum);
 
-                Datapack = Datapack + Checknum + checknumEnd;
+                Datapack = Datapack + Checknum + Send_Tail;
 
             }
             catch (Exception)
