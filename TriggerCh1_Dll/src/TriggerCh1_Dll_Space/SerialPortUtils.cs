@@ -163,7 +163,7 @@ namespace TriggerCh1_Dll_Space
             numTotal += numCopy;
             for (int i = 0; i < numTotal; i++)
             {
-                    string m = UtilConverter.IntToHex(((int)buffer[i]).ToString(), 2);
+                    string m = UtilConverter.IntToHex(buffer[i].ToString(), 2);
                     if (!m.Equals("error"))
                     {
                         strData.Append(m);
@@ -186,12 +186,10 @@ namespace TriggerCh1_Dll_Space
             Program.TempStr = Program.TempStr.Replace(" ", "");
             string strBuf = string.Empty;
             Program.TempByte = new byte[Program.TempStr.Length / 2];
-            byte[] tempbuffer = new byte[Program.TempStr.Length / 2];
-            bool mark = false;
             for (int i = 0; i < Program.TempStr.Length / 2; i++)
             {
                 strBuf = Program.TempStr.Substring(i * 2, 2);
-                mark = byte.TryParse(strBuf, System.Globalization.NumberStyles.HexNumber, null, out Program.TempByte[i]);
+                byte.TryParse(strBuf, System.Globalization.NumberStyles.HexNumber, null, out Program.TempByte[i]);
             }
 
             //首先判断串口存在不存在
@@ -220,14 +218,7 @@ namespace TriggerCh1_Dll_Space
         public static void UpdateSerialPort(ref List<string> listPort)
         {
             string[] ports = System.IO.Ports.SerialPort.GetPortNames();
-            portsValue = new string[ports.Count()];
             portsValue = ports;
-            int i = 0;
-            foreach (string port in ports)
-            {
-                portsValue[i] = port;
-                i++;
-            }
             Array.Sort(ports);
             foreach (string o in ports)
             {

@@ -161,7 +161,7 @@ namespace TriggerCh1_Dll_Space
         {
             str = "";
             Char a = (char)value;
-            str = a.ToString() ?? "";
+            str = a.ToString();
         }
         /// <summary>
         /// 转换成字节并且生成数组
@@ -210,7 +210,7 @@ namespace TriggerCh1_Dll_Space
             string stringAll = "";
             for (int i = 0; i < str.Length; i++)
             {
-                ASCITOHex(str[i].ToString()??"", out cmd);
+                ASCITOHex(str[i].ToString(), out cmd);
                 stringAll += cmd;
             }
             int stringPadding = (8 - stringAll.Length) / 2;

@@ -15,7 +15,7 @@ namespace TriggerCh1_Dll_Space
 
         public bool openSerialPort(string name, string bauValue, string stopBit, string checkBit, string dataBit)
         {
-            bool flag = SerialPortUtils.TransferData(ref bauValue, ref stopBit, ref checkBit, ref dataBit);
+            SerialPortUtils.TransferData(ref bauValue, ref stopBit, ref checkBit, ref dataBit);
             if (name != null && name != "")
             {
                 if (SerialPortUtils.InitalSerialPort(name, SerialPortUtils.BauValue, SerialPortUtils.DataBit, SerialPortUtils.CheckBit, SerialPortUtils.StopBit))
@@ -198,10 +198,10 @@ namespace TriggerCh1_Dll_Space
         public string SetFilterDelayData(int nfilterdelayIn)
         {
             DataSource.isRead = false;
-            DataSource SetFilterDelay = new DataSource();
+            DataSource filterDelayData = new DataSource();
             string strcmd = "05";
             SetCmd(strcmd);
-            string strData = SetFilterDelay.ToOrderString_SetFilterDelay(strcmd,nfilterdelayIn);
+            string strData = filterDelayData.ToOrderString_SetFilterDelay(strcmd,nfilterdelayIn);
             return strData;
         }
 
@@ -279,26 +279,26 @@ namespace TriggerCh1_Dll_Space
         public string  getData()
         {
             DataSource.isRead = false;
-            DataSource CHNo = new DataSource();
-            CHNo.CHNum = strCh;
-            CHNo.strMode = strMode;
-            CHNo.strTriggerMode = strTriggerMode;
-            CHNo.strPhaseMode = strPhaseMode;
-            CHNo.strSource = strSource;
-            CHNo.strPolar = strPolar;
-            CHNo.nLinePulseWidth = nLinePulseWidth; 
-            CHNo.nInSourceFre = ninsourcefre;
-            CHNo.nFramePulseWidth = nFramePulseWidth;
-            CHNo.nLinePerFrame = nlineperframe;
-            CHNo.nLineNum = nlinenum;
-            CHNo.strFreqMode = strfreqMode;
-            CHNo.nDisFreq = ndisfreq;
-            CHNo.nfirstFrameDelay = nFirstFrameDelay;
-            CHNo.nlineDelay = nLineDelay;
-            CHNo.nframeDelay = nFrameDelay;
+            DataSource parmData = new DataSource();
+            parmData.CHNum = strCh;
+            parmData.strMode = strMode;
+            parmData.strTriggerMode = strTriggerMode;
+            parmData.strPhaseMode = strPhaseMode;
+            parmData.strSource = strSource;
+            parmData.strPolar = strPolar;
+            parmData.nLinePulseWidth = nLinePulseWidth; 
+            parmData.nInSourceFre = ninsourcefre;
+            parmData.nFramePulseWidth = nFramePulseWidth;
+            parmData.nLinePerFrame = nlineperframe;
+            parmData.nLineNum = nlinenum;
+            parmData.strFreqMode = strfreqMode;
+            parmData.nDisFreq = ndisfreq;
+            parmData.nfirstFrameDelay = nFirstFrameDelay;
+            parmData.nlineDelay = nLineDelay;
+            parmData.nframeDelay = nFrameDelay;
             string strcmd = "00";
             SetCmd(strcmd);
-            string strData = CHNo.ToOrderString(strcmd);
+            string strData = parmData.ToOrderString(strcmd);
 
             return strData;
         }
@@ -315,8 +315,6 @@ namespace TriggerCh1_Dll_Space
             try
             {
                 DataSource.isRead = true;
-                DataSource readData = new DataSource();
-                readData.CHNum = strCh;
                 string strcmd = "01";
                 SetCmd(strcmd);
                 DataSource.ToOrderRead(strcmd, ref strCh, out strData);
@@ -339,8 +337,6 @@ namespace TriggerCh1_Dll_Space
             try
             {
                 DataSource.isRead = true;
-                DataSource saveData = new DataSource();
-                saveData.CHNum = strCh;
                 string strcmd = "04";
                 SetCmd(strcmd);
                 DataSource.ToOrdersaveToEEPROM(strcmd, ref strCh, out strData);
@@ -382,9 +378,6 @@ namespace TriggerCh1_Dll_Space
         public string JudgeReadInfor(string str)
         {
             string strresult="";
-            string temprec;
-            UtilConverter.HexToASCII(ref str, out temprec);
-
             string st, strinfor, stra, strchechnum;
             st = UtilConverter.DivisonStr(str, 2, 4);
             strinfor = UtilConverter.DivisonStr(str, 6, 4);
