@@ -28,7 +28,6 @@ namespace TriggerCh1_Space
         private bool bPortconnect;
         private bool bTCPIPconnect;
         TriggerCh1_Dll dll;
-        bool flag;
         Boolean bRead = false;
         Boolean bDeviceVersion = false;
         Boolean bSN = false;
@@ -391,7 +390,7 @@ namespace TriggerCh1_Space
             {
                 bDeviceVersion = false;
                 string strVersion = "";
-                bool bValue = dll.getDeviceVersionRecv(strRes, ref strVersion);
+                dll.getDeviceVersionRecv(strRes, ref strVersion);
                 string strShow = string.Format("固件版本：{0} \r\n", strVersion);
                 this.textBox_data.Dispatcher.BeginInvoke(
                     new Action(
@@ -406,7 +405,7 @@ namespace TriggerCh1_Space
             {
                 bSN = false;
                 string strSN = "";
-                bool bValue = dll.getSNRecv(strRes, ref strSN);
+                dll.getSNRecv(strRes, ref strSN);
                 string strShow = string.Format("SN：{0} \r\n", strSN);
                 this.textBox_data.Dispatcher.Invoke(
                     new Action(
@@ -478,9 +477,9 @@ namespace TriggerCh1_Space
 
         private void menuItem_setPortParam_Click(object sender, RoutedEventArgs e)
         {
-            WndPort dlgSensorAdd = new WndPort();
-            dlgSensorAdd.InitPort(bauValue, stopBit, checkBit, dataBit);
-            dlgSensorAdd.Show();
+            WndPort wndPort = new WndPort();
+            wndPort.InitPort(bauValue, stopBit, checkBit, dataBit);
+            wndPort.Show();
         }
 
         private void menuItem_setIPParam_Click(object sender, RoutedEventArgs e)
@@ -490,8 +489,8 @@ namespace TriggerCh1_Space
 
         private void menuItem_About_Click(object sender, RoutedEventArgs e)
         {
-            AboutBox1 dlgSensorAdded = new AboutBox1();
-            dlgSensorAdded.Show();
+            AboutBox1 aboutBox = new AboutBox1();
+            aboutBox.Show();
         }
 
         private void btn_TCPConnect_Click(object sender, RoutedEventArgs e)
@@ -504,10 +503,10 @@ namespace TriggerCh1_Space
             }
             string strInputIP = tbxIP.Text;
 
-            string strRealIP = "";
-            if (dll.getRealIP(strInputIP, ref strRealIP) != 0)
+            string strResult = "";
+            if (dll.getRealIP(strInputIP, ref strResult) != 0)
             {
-                MessageBox.Show(strRealIP);
+                MessageBox.Show(strResult);
                 return;
             }
 
@@ -967,19 +966,19 @@ namespace TriggerCh1_Space
 
         private void btn_Setfilterdelay_Click(object sender, RoutedEventArgs e)
         {
-            Int32 FrameDelaynum = 0;
+            Int32 FilterDelaynum = 0;
 
-            if (!int.TryParse(textBox_filterdelay.Text, out FrameDelaynum))
+            if (!int.TryParse(textBox_filterdelay.Text, out FilterDelaynum))
             {
                 System.Windows.MessageBox.Show("滤波延时 输入不正确");
                 return;
             }
-            if (FrameDelaynum < 0 || FrameDelaynum > 65535)
+            if (FilterDelaynum < 0 || FilterDelaynum > 65535)
             {
                 System.Windows.MessageBox.Show("滤波延时 超出范围");
                 return;
             }
-            string str = dll.SetFilterDelayData(FrameDelaynum);
+            string str = dll.SetFilterDelayData(FilterDelaynum);
             dll.SendData(str);
             textBox_data.Text = str;
 
